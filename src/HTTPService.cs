@@ -17,7 +17,7 @@ public class WebRequestCert : CertificateHandler
     /// <summary>
     /// The server certificate's SHA-256 must equal this hex value, compared without regard to case.
     /// </summary>
-    const string pinnedCertificateSha256 = "SERVER_CERTIFICATE_SHA256";
+    static string pinnedCertificateSha256 { get { return Environment.GetEnvironmentVariable("LAB_SERVER_SHA256") ?? "SERVER_CERTIFICATE_SHA256"; } }
 
     protected override bool ValidateCertificate(byte[] certificateData)
     {
@@ -86,7 +86,7 @@ public class HTTPService : MonoBehaviour
     /// <summary>
     /// Every route name is appended to this base URL.
     /// </summary>
-    const string webURL = "https://203.0.113.10:8866/";
+    static string webURL { get { return Environment.GetEnvironmentVariable("LAB_SERVER_URL") ?? "https://203.0.113.10:8866/"; } }
 
     //加载实验参数
     const string labVarRoote = "load_lab_var2";
