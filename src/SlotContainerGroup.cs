@@ -145,7 +145,7 @@ public class SlotContainerGroup : MonoBehaviour
 
     public void getMaterialCommend(ExpandSlot expandSlot)
     {
-        int row_id = 0;
+        int row_id = 0, col_id = 0;
         for (int r = 0; r < slots.Length; ++r)
         {
             var expandSlots = slots[r].getExpandSlots();
@@ -154,12 +154,13 @@ public class SlotContainerGroup : MonoBehaviour
                 if (expandSlots[c] == expandSlot)
                 {
                     row_id = c;
+                    col_id = r;
                 }
             }
         }
         int labId = scene.switchControll.curIndex;
 
-        scene.service.materialCommend(labId, labId, row_id, (m) =>
+        scene.service.materialCommend(labId, col_id, row_id, (m) =>
             {
                 expandSlot.materialCommend(m.high_material_id);
             },
