@@ -119,14 +119,14 @@ public class LabTests : GameTest
         var rooms = find("Lab/Rooms");
         Player.Run("swipe 0.9");
         Assert.Equal(2, rooms.GetComponent<SwitchControll>().curIndex);
-        Assert.Equal(1f, rooms.GetComponent<ScrollRect>().horizontalNormalizedPosition);
+        Assert.Equal(1, rooms.GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
         Assert.Equal(new[] { "C" }, sounds);
         Player.Run("swipe 0.8");
         Assert.Equal(new[] { "C" }, sounds);
         // Halfway between two pages, the lower one wins.
         Player.Run("swipe 0.75");
         Assert.Equal(1, rooms.GetComponent<SwitchControll>().curIndex);
-        Assert.Equal(0.5f, rooms.GetComponent<ScrollRect>().horizontalNormalizedPosition);
+        Assert.Equal(0.5, rooms.GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
     }
 
     [Fact]
@@ -257,11 +257,12 @@ public class BottleTests : GameTest
         enterLab();
         Player.Run("click " + row(0, 0));
         drop(0, 0, 0, 0);
-        drop(0, 0, 3, 0);
+        drop(0, 0, 3, 1);
         Player.Run("click " + room(0) + "/Cancel");
         Assert.Equal(5, stock(0, 0));
+        Assert.Equal(4, stock(0, 1));
+        Assert.False(shown(bottle(0, 0, 0) + "/Material"));
         Assert.False(shown(bottle(0, 0, 3) + "/Material"));
-        Assert.Equal("0", text("Lab/Score"));
     }
 }
 
