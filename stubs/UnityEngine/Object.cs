@@ -24,6 +24,10 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
+        public override bool Equals(object other) => base.Equals(other);
+
+        public override int GetHashCode() => base.GetHashCode();
+
         public static GameObject Instantiate(GameObject original, Transform parent) => Engine.clone(original, parent);
 
         public static void Destroy(Object obj) => Engine.destroyLater(obj);
