@@ -1,6 +1,7 @@
 // The player: does the engine's part and no more. It registers the scenes, loads scene 0, turns
 // typed commands into pointer events and runs frames until the web replies have arrived.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -68,10 +69,13 @@ public static class Player
             var name = part.Split('#');
             go = found.Where(o => o.name == name[0]).ElementAtOrDefault(name.Length > 1 ? int.Parse(name[1]) : 0)
                 ?? throw new ArgumentException("no object " + path);
-            found = Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject).ToList();
+            found = childrenOf(go);
         }
         return go;
     }
+
+    static List<GameObject> childrenOf(GameObject go) =>
+        Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject).ToList();
 
     static void send<T>(GameObject go, Action<T> handle)
     {
@@ -157,7 +161,7 @@ public static class Player
         if (go.GetComponent<Animator>() is Animator a && a.parameters.Count > 0)
             text.Append(" {").Append(string.Join(", ", a.parameters.Select(p => p.Key + "=" + p.Value))).Append('}');
         text.AppendLine();
-        var children = Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject).ToList();
+        var children = childrenOf(go);
         foreach (var child in children)
         {
             var same = children.Where(c => c.name == child.name).ToList();
