@@ -90,10 +90,11 @@ public class UIScene : MonoBehaviour
 
     void onMaterialLoad(int labID, MaterialDatabase m)
     {
-        // A null or empty result is dropped with no fallback, so that machine never counts toward
-        // loading.
+        // A null or empty result gets the same fallback as a failed request, so that machine still
+        // counts toward loading.
         if(m == null || m.labMaterials.Length == 0)
         {
+            onMaterialFail(labID);
             return;
         }
 

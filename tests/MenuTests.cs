@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Data;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Hosting;
 using UnityEngine;
 using Xunit;
 
@@ -37,5 +39,20 @@ public class MenuLoadingTests : LabTest
         Assert.All(data.materialDatabases.Values, m => Assert.Equal(new[] { 0, 1, 2 }, m.labMaterials.Select(x => x.labMachineId)));
         Assert.Equal(50, data.materialParam(2).getMaterialNumber(0));
         Assert.True(data.loaded);
+    }
+
+    [Fact]
+    public void AnEmptyMaterialListLoadsTheFallbackForThatMachine()
+    {
+        var server = WebApplication.Create();
+        server.Urls.Add("http://127.0.0.1:0");
+        server.MapPost("/load_lab_var2", () => new { lab_machine_num = 2 });
+        server.MapPost("/show_material2", () => new { });
+        server.Start();
+        Environment.SetEnvironmentVariable("LAB_SERVER_URL", server.Urls.First() + "/");
+        var data = loadMenu();
+        server.StopAsync().Wait();
+        Assert.True(data.loaded);
+        Assert.Equal(new[] { 0, 1 }, data.materialParam(1).labMaterials.Select(x => x.labMachineId));
     }
 }
