@@ -21,7 +21,7 @@ public class ContainerSlot : MonoBehaviour, IPointerEnterHandler
             // A theme's rowSlotSprites take priority; images is used only when the theme has none.
             var sprites = slotContainerGroup.parentRoom.theme.rowSlotSprites;
 
-            sprites = sprites == null ?  images : sprites;
+            sprites = sprites == null || sprites.Length == 0 ?  images : sprites;
 
             // An index past the sprite array's end falls back to the first sprite, so a short
             // array never throws.
@@ -99,7 +99,7 @@ public class ContainerSlot : MonoBehaviour, IPointerEnterHandler
     /// </summary>
     public void OnPointerEnter(PointerEventData eventData)
     {
-        if (!slotContainerGroup.parentRoom.materialContainer.isDragging)
+        if (!slotContainerGroup.parentRoom.materialContainer.isDragging || expandGroup.activeInHierarchy)
             return;
 
         onClicked();

@@ -104,6 +104,24 @@ public class LabTests : GameTest
     }
 
     [Fact]
+    public void AThemeWithNoRowSpritesFallsBackToTheRowImages()
+    {
+        Scenes.Register();
+        Engine.RegisterScene(1, () =>
+        {
+            Scenes.Lab();
+            var scene = Object.FindObjectOfType<MainScene>();
+            scene.themes[1].rowSlotSprites = new Sprite[0];
+            scene.switchControll.roomPrefab.GetComponent<Room>().slotContainerGroup.slotPrefab.GetComponent<ContainerSlot>().images = new[] { new Sprite { name = "row" } };
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Engine.Settle();
+        Player.Run("click Menu/Start");
+        Assert.Equal("row", sprite(row(1, 2)));
+        Assert.Equal("row2-1", sprite(row(2, 1)));
+    }
+
+    [Fact]
     public void WithoutDataTheLabGoesBackToTheMenu()
     {
         Scenes.Register();
@@ -137,6 +155,9 @@ public class LabTests : GameTest
         Assert.True(shown(bottle(0, 1, 0)));
         Assert.Equal("A", sounds.Last());
         Player.BeginDrag(slot(0, 0));
+        // Hovering the row that is already open keeps it open.
+        Player.Enter(row(0, 1));
+        Assert.True(shown(bottle(0, 1, 0)));
         Player.Enter(row(0, 2));
         Assert.True(shown(bottle(0, 2, 0)));
         Assert.False(shown(bottle(0, 1, 0)));
