@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Data;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
@@ -42,7 +43,7 @@ public class MenuLoadingTests : LabTest
     }
 
     [Fact]
-    public void AnEmptyMaterialListLoadsTheFallbackForThatMachine()
+    public async Task AnEmptyMaterialListLoadsTheFallbackForThatMachine()
     {
         var server = WebApplication.Create();
         server.Urls.Add("http://127.0.0.1:0");
@@ -51,7 +52,7 @@ public class MenuLoadingTests : LabTest
         server.Start();
         Environment.SetEnvironmentVariable("LAB_SERVER_URL", server.Urls.First() + "/");
         var data = loadMenu();
-        server.StopAsync().Wait();
+        await server.StopAsync();
         Assert.True(data.loaded);
         Assert.Equal(new[] { 0, 1 }, data.materialParam(1).labMaterials.Select(x => x.labMachineId));
     }
