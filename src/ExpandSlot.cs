@@ -149,7 +149,7 @@ public class ExpandSlot : MonoBehaviour, IDropHandler, IPointerClickHandler, IPo
 
         var materialSlot = getDragContainer(eventData);
 
-        if (!materialSlot)
+        if (!materialSlot || !dragging)
             return;
 
         // The previous slot is remembered so its count can be given back when this drop replaces
