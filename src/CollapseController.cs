@@ -14,7 +14,7 @@ public class CollapseController : MonoBehaviour
         // Each toggle change shows or hides collapseObject and plays cue A.
         GetComponent<Toggle>().onValueChanged.AddListener(collapse);
 
-        scene = scene ?? FindObjectOfType<MainScene>();
+        scene = scene ? scene : FindObjectOfType<MainScene>();
     }
 
     void Update()

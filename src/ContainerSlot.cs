@@ -49,7 +49,7 @@ public class ContainerSlot : MonoBehaviour, IPointerEnterHandler
     // Start is called before the first frame update
     void Start()
     {
-        scene = scene ?? FindObjectOfType<MainScene>();
+        scene = scene ? scene : FindObjectOfType<MainScene>();
     }
 
     /// <summary>

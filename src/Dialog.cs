@@ -12,7 +12,7 @@ public class Dialog : MonoBehaviour
         // let clicks through.
         GetComponent<Image>().alphaHitTestMinimumThreshold = 0.5f;
 
-        text = text ?? GetComponentInChildren<Text>();
+        text = text ? text : GetComponentInChildren<Text>();
     }
 
     // Update is called once per frame

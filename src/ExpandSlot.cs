@@ -37,7 +37,7 @@ public class ExpandSlot : MonoBehaviour, IDropHandler, IPointerClickHandler, IPo
 
     private void Awake()
     {
-        scene = scene ?? FindObjectOfType<MainScene>();
+        scene = scene ? scene : FindObjectOfType<MainScene>();
 
         textAnimator = score.GetComponent<Animator>();
     }

@@ -39,7 +39,7 @@ public class Girl : MonoBehaviour, IPointerClickHandler
 
     private void Start()
     {
-        scene = scene ?? FindObjectOfType<MainScene>();
+        scene = scene ? scene : FindObjectOfType<MainScene>();
 
         dataContainer = DataContainer.get();
     }

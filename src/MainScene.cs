@@ -75,7 +75,7 @@ public class MainScene : MonoBehaviour
 
         service = gameObject.AddComponent<HTTPService>();
 
-        switchControll = switchControll ?? FindObjectOfType<SwitchControll>();
+        switchControll = switchControll ? switchControll : FindObjectOfType<SwitchControll>();
 
         // Every log message, not only errors, is appended to the on-screen log.
         Application.logMessageReceived += addLog;

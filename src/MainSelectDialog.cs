@@ -14,7 +14,7 @@ public class MainSelectDialog : Dialog
     // Start is called before the first frame update
     void Start()
     {
-        girl = girl ?? GetComponentInChildren<Girl>();
+        girl = girl ? girl : GetComponentInChildren<Girl>();
     }
 
     public void yesClick()

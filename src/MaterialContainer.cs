@@ -32,7 +32,7 @@ public class MaterialContainer : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        scene = scene ?? FindObjectOfType<MainScene>();
+        scene = scene ? scene : FindObjectOfType<MainScene>();
 
         materialSlots = new List<MaterialSlot>();
 

@@ -43,7 +43,7 @@ public class MaterialSlot : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
     void Start()
     {
         rectTransform = transform as RectTransform;
-        this.numberText = this.numberText ?? this.GetComponentInChildren<Text>();
+        this.numberText = this.numberText ? this.numberText : this.GetComponentInChildren<Text>();
     }
 
     // Update is called once per frame

@@ -9,7 +9,7 @@ public class Room : MonoBehaviour
     private void Awake()
     {
         // The scene is resolved in Awake because Start reads theme, which goes through scene.
-        scene = scene ?? GameObject.FindObjectOfType<MainScene>();
+        scene = scene ? scene : GameObject.FindObjectOfType<MainScene>();
     }
 
     // Start is called before the first frame update
@@ -20,7 +20,7 @@ public class Room : MonoBehaviour
             background.GetComponent<UnityEngine.UI.Image>().sprite = theme.backgroundSprite;
         }
 
-        materialContainer = materialContainer ?? FindObjectOfType<MaterialContainer>();
+        materialContainer = materialContainer ? materialContainer : FindObjectOfType<MaterialContainer>();
         materialContainer.draggingParent = scene.mcDraggingParent;
         materialContainer.parentRoom = this;
     }

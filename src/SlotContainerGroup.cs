@@ -19,7 +19,7 @@ public class SlotContainerGroup : MonoBehaviour
     void Start()
     {
         Debug.Log("start");
-        scene = scene ?? GameObject.FindObjectOfType<MainScene>();
+        scene = scene ? scene : GameObject.FindObjectOfType<MainScene>();
         int row = scene.labParam.lab_row_num;
         Debug.Log("row " + row);
         clearOriSlots();

@@ -35,7 +35,7 @@ public class SwitchControll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     // Start is called before the first frame update
     void Start()
     {
-        scene = scene ?? GameObject.FindObjectOfType<MainScene>();
+        scene = scene ? scene : GameObject.FindObjectOfType<MainScene>();
         RectTransform trans = GetComponent<RectTransform>();
         rect = GetComponent<ScrollRect>();
 
