@@ -45,15 +45,14 @@ public class Girl : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Each group is started in order, and the loop stops at the first unfinished one, which eScen
-    /// records.
+    /// Each group is started in order, and the loop stops at the first unfinished one.
     /// </summary>
     public void startup(MainSelectDialog dialog)
     {
 
         var groups = dataContainer.slotContainerGroups;
 
-        int eScen = 0;
+        int unfinishedIndex = 0;
 
         bool finshed = true;
 
@@ -64,12 +63,12 @@ public class Girl : MonoBehaviour, IPointerClickHandler
             if (!groups[i].expFinshed)
             {
                 finshed = false;
-                eScen = i;
+                unfinishedIndex = i;
                 break;
             }
         }
 
-        Debug.Log("startup:"+finshed+" ->" + eScen);
+        Debug.Log("startup:"+finshed+" ->" + unfinishedIndex);
 
         dialog.text.text = "";
 
@@ -87,10 +86,10 @@ public class Girl : MonoBehaviour, IPointerClickHandler
         {
             // When the unfinished group is the one on screen, the dialog closes and that group's
             // experiment restarts.
-            if (eScen == scene.switchControll.curIndex)
+            if (unfinishedIndex == scene.switchControll.curIndex)
             {
                 cancel(dialog);
-                groups[eScen].startExp();
+                groups[unfinishedIndex].startExp();
             }
             else
             {

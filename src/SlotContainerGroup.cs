@@ -56,20 +56,20 @@ public class SlotContainerGroup : MonoBehaviour
         foreach (var slot in slots)
         {
             var expandSlots = slot.getExpandSlots();
-            ExpandSlot temp = null;
+            ExpandSlot emptySlot = null;
             foreach (var expSlot in expandSlots)
             {
                 if (!expSlot.checkMaterial())
                 {
                     flag = false;
-                    temp = expSlot;
+                    emptySlot = expSlot;
                     break;
                 }
             }
             if(!flag)
             {
                 slot.expand();
-                temp?.setHightlight();
+                emptySlot?.setHightlight();
                 scene.tip("粗心了喂，这里还没放好原料呢");
                 break;
             }
@@ -98,18 +98,17 @@ public class SlotContainerGroup : MonoBehaviour
 
     public int computeMaterialScore(ExpandSlot expandSlot, int material_id, bool op = true)
     {
-        int row_id = 0, col_id = 0;
+        int bottle_id = 0, row_id = 0;
         for (int r = 0; r < slots.Length; ++r)
         {
             var expandSlots = slots[r].getExpandSlots();
             for (int c = 0; c < expandSlots.Length; ++c)
             {
-                // col_id receives the row index r and row_id the ExpandSlot index c. Both stay 0
-                // when no slot matches.
+                // Both stay 0 when no slot matches.
                 if(expandSlots[c] == expandSlot)
                 {
-                    row_id = c;
-                    col_id = r;
+                    bottle_id = c;
+                    row_id = r;
                 }
             }
         }
@@ -120,7 +119,7 @@ public class SlotContainerGroup : MonoBehaviour
         // callback, so a failed request changes nothing.
         if(op)
         {
-            scene.service.confirmMaterial(labId, col_id, row_id, material_id, (m) =>
+            scene.service.confirmMaterial(labId, row_id, bottle_id, material_id, (m) =>
              {
                  expandSlot.opScoreGet(m.lab_bottle_score, m.lab_op_level);
                  scene.tip(m.lab_op_msg);
@@ -130,7 +129,7 @@ public class SlotContainerGroup : MonoBehaviour
         }
         else
         {
-            scene.service.evaluateShow(labId, col_id, row_id, material_id, (m) =>
+            scene.service.evaluateShow(labId, row_id, bottle_id, material_id, (m) =>
             {
                 expandSlot.evalScoreGet(m.lab_machine_score, "high");
                 scene.tip(m.lab_op_msg);
@@ -145,7 +144,7 @@ public class SlotContainerGroup : MonoBehaviour
 
     public void getMaterialCommend(ExpandSlot expandSlot)
     {
-        int row_id = 0, col_id = 0;
+        int bottle_id = 0, row_id = 0;
         for (int r = 0; r < slots.Length; ++r)
         {
             var expandSlots = slots[r].getExpandSlots();
@@ -153,14 +152,14 @@ public class SlotContainerGroup : MonoBehaviour
             {
                 if (expandSlots[c] == expandSlot)
                 {
-                    row_id = c;
-                    col_id = r;
+                    bottle_id = c;
+                    row_id = r;
                 }
             }
         }
         int labId = scene.switchControll.curIndex;
 
-        scene.service.materialCommend(labId, col_id, row_id, (m) =>
+        scene.service.materialCommend(labId, row_id, bottle_id, (m) =>
             {
                 expandSlot.materialCommend(m.high_material_id);
             },
@@ -177,14 +176,14 @@ public class SlotContainerGroup : MonoBehaviour
             GameObject slot = GameObject.Instantiate(slotPrefab, slotsGroup.transform);
             GameObject expandGroup = GameObject.Instantiate(expandSlotPrefab, this.transform);
 
-            ContainerSlot slotS = slot.GetComponent<ContainerSlot>();
+            ContainerSlot containerSlot = slot.GetComponent<ContainerSlot>();
             // Expand groups start inactive.
             expandGroup.SetActive(false);
-            slotS.start(i, this);
-            slotS.expandGroup = expandGroup;
+            containerSlot.start(i, this);
+            containerSlot.expandGroup = expandGroup;
             initExpandSlot(expandGroup);
 
-            slots[i] = slotS;
+            slots[i] = containerSlot;
         }
     }
 
