@@ -172,9 +172,7 @@ public class HTTPService : MonoBehaviour
             webRequest.certificateHandler = new WebRequestCert();
 
             // 用于接收返回的数据
-            var downloadHandler = new DownloadHandlerBuffer();
-
-            webRequest.downloadHandler = downloadHandler;
+            webRequest.downloadHandler = new DownloadHandlerBuffer();
 
             // 发送请求，并等待回复
             yield return webRequest.SendWebRequest();
@@ -223,16 +221,16 @@ public class HTTPService : MonoBehaviour
                 // array of LabMaterial.
                 var json = JsonMapper.ToObject(text);
 
-                var jr = new JsonData();
+                var values = new JsonData();
 
-                jr.SetJsonType(JsonType.Array);
+                values.SetJsonType(JsonType.Array);
 
                 foreach (string key in json.Keys)
                 {
-                    jr.Add(json[key]);
+                    values.Add(json[key]);
                 }
 
-                var labMaterials = DataLoader.load<MaterialDatabase.LabMaterial[]>(jr);
+                var labMaterials = DataLoader.load<MaterialDatabase.LabMaterial[]>(values);
 
                 var mData = new MaterialDatabase();
 

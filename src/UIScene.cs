@@ -43,8 +43,7 @@ public class UIScene : MonoBehaviour
         service = this.gameObject.AddComponent<HTTPService>();
         dataContainer = DataContainer.get();
         // Each session gets a random seven-digit chapter id.
-        int chapterID = Random.Range(1000000, 9999999);
-        dataContainer.chapterID = chapterID;
+        dataContainer.chapterID = Random.Range(1000000, 9999999);
 
         loadFirstData();
     }
