@@ -149,6 +149,7 @@ public class ExpandSlot : MonoBehaviour, IDropHandler, IPointerClickHandler, IPo
 
         var materialSlot = getDragContainer(eventData);
 
+        // A drop only counts if the drag entered this slot first, which set dragging.
         if (!materialSlot || !dragging)
             return;
 
@@ -157,10 +158,6 @@ public class ExpandSlot : MonoBehaviour, IDropHandler, IPointerClickHandler, IPo
         oldMaterialSlot = this.materialSlot;
 
         this.materialSlot = materialSlot;
-
-        // A drop only counts if the drag entered this slot first, which set dragging.
-        if (!this.materialSlot || !dragging)
-            return;
 
         processItemDrop(this.materialSlot.getMaterial());
 
